@@ -1,0 +1,8 @@
+namespace Ixnevia.Extensions
+{
+    public enum ExtensionDataEventType
+    {
+        AddOrUpdate,
+        DeleteIfExist
+    }
+}

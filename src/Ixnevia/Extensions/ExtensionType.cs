@@ -1,0 +1,9 @@
+namespace Ixnevia.Extensions
+{
+    public enum ExtensionType
+    {
+        Extension,
+        Application,
+        Theme
+    }
+}
