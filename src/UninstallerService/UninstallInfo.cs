@@ -103,13 +103,9 @@ namespace UninstallerService
         {
             try
             {
-                // Only an empty list clears the section. A shrinking list overwrites keys 1..Count
-                // and leaves the higher ones, so 3 entries dropping to 2 keeps key "3" on disk.
-                if (ExtensionsWithActiveSubscriptions.Count == 0)
-                {
-                    DeleteSectionFromFile(Section.Subscriptions);
-                    return;
-                }
+                // The section is cleared before every rewrite, so a shrinking list leaves no stale
+                // higher-numbered keys.
+                DeleteSectionFromFile(Section.Subscriptions);
                 for (var i = 0; i < ExtensionsWithActiveSubscriptions.Count; i++)
                 {
                     _infoIniFile.IniWriteValue(Section.Subscriptions.ToString(), (i + 1).ToString(), ExtensionsWithActiveSubscriptions[i]);

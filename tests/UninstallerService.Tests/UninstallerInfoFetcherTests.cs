@@ -42,6 +42,22 @@ namespace UninstallerService.Tests
         }
 
         [Fact]
+        public void ActiveSubscriptionsFollowSnapshotThenEvents()
+        {
+            var host = new FakeHost
+            {
+                ActiveSubscriptions = new[] { "a", "b", "c" }.Select(id => new Subscription { ExtensionId = id, State = Subscription.eState.SUBSCRIBED }).ToList()
+            };
+            new UninstallerInfoFetcher(new RequiredServices { SubscriptionManager = host });
+            AssertStored(new[] { "a", "b", "c" }, info => info.ExtensionsWithActiveSubscriptions);
+
+            host.RaiseSubscriptionChanged("d", Subscription.eState.SUBSCRIBED);
+            host.RaiseSubscriptionChanged("b", Subscription.eState.UNSUBSCRIBED);
+
+            AssertStored(new[] { "a", "c", "d" }, info => info.ExtensionsWithActiveSubscriptions);
+        }
+
+        [Fact]
         public void UserInfoUpdatedStoresLastKnownUsername()
         {
             var host = new FakeHost();
