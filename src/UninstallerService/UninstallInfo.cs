@@ -72,6 +72,11 @@ namespace UninstallerService
 
         internal void AddExtensionWithActiveSubscription(string extensionId)
         {
+            // A repeated report, such as a renewal, is ignored so a single remove ends it.
+            if (ExtensionsWithActiveSubscriptions.Contains(extensionId))
+            {
+                return;
+            }
             ExtensionsWithActiveSubscriptions?.Add(extensionId);
             SaveExtensionsWithActiveSubscriptions();
         }

@@ -52,6 +52,7 @@ namespace UninstallerService.Tests
             AssertStored(new[] { "a", "b", "c" }, info => info.ExtensionsWithActiveSubscriptions);
 
             host.RaiseSubscriptionChanged("d", Subscription.eState.SUBSCRIBED);
+            host.RaiseSubscriptionChanged("b", Subscription.eState.SUBSCRIBED);
             host.RaiseSubscriptionChanged("b", Subscription.eState.UNSUBSCRIBED);
 
             AssertStored(new[] { "a", "c", "d" }, info => info.ExtensionsWithActiveSubscriptions);
