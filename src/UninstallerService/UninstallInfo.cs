@@ -172,11 +172,9 @@ namespace UninstallerService
         /// </summary>
         private void SaveInstalledPackages()
         {
-            if (InstalledPackages.Count == 0)
-            {
-                DeleteSectionFromFile(Section.Packages);
-                return;
-            }
+            // The section is cleared before every rewrite, so a shrinking list leaves no stale
+            // higher-numbered keys.
+            DeleteSectionFromFile(Section.Packages);
             for (var i = 0; i < InstalledPackages.Count; i++)
             {
                 _infoIniFile.IniWriteValue(Section.Packages.ToString(), (i + 1).ToString(), InstalledPackages[i]);
