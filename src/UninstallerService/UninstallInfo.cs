@@ -65,7 +65,7 @@ namespace UninstallerService
             _logger.LogVerbose("Loading uninstall info from file: {0}", uninstallInfoFile);
             _infoIniFile = new IniFile(uninstallInfoFile);
             _lastKnownUsername = _infoIniFile.IniReadValue(UninstallInfo.Section.General.ToString(), kLastKnownUsername, true);
-            InitActiveSubscritions();
+            InitActiveSubscriptions();
             InitInstalledPackages();
             InitInstalledExtensionsManifestPaths();
         }
@@ -126,7 +126,7 @@ namespace UninstallerService
         /// Reads keys 1, 2, 3... and stops at the first missing or empty one, so a gap hides every
         /// later entry.
         /// </summary>
-        private void InitActiveSubscritions()
+        private void InitActiveSubscriptions()
         {
             int i = 1;
             string extensionId = null;
