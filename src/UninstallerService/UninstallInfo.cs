@@ -64,7 +64,7 @@ namespace UninstallerService
             var uninstallInfoFile = UninstallInfoFile;
             _logger.LogVerbose("Loading uninstall info from file: {0}", uninstallInfoFile);
             _infoIniFile = new IniFile(uninstallInfoFile);
-            _lastKnownUsername = _infoIniFile.IniReadValue(UninstallInfo.Section.General.ToString(), kLastKnownUsername, true);
+            _lastKnownUsername = _infoIniFile.IniReadValue(Section.General.ToString(), kLastKnownUsername, true);
             InitActiveSubscriptions();
             InitInstalledPackages();
             InitInstalledExtensionsManifestPaths();

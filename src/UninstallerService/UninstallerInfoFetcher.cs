@@ -22,7 +22,7 @@ namespace UninstallerService
         private RequiredServices _services;
         private readonly UninstallInfo _info;
 
-        static readonly IxneVia.Client.CommonUtils.Logging.ILogger _logger = IxneVia.Client.CommonUtils.Logging.LogHelper.GetLogger(false);
+        static readonly ILogger _logger = LogHelper.GetLogger(false);
 
         public UninstallerInfoFetcher(RequiredServices requiredServices)
         {
